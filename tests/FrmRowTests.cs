@@ -1,0 +1,38 @@
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
+using Xunit;
+
+namespace ReportCAD.Tests
+{
+    public class FrmRowTests
+    {
+        [Fact]
+        public void ReportCcx_draws_the_results_two_tables_a_row()
+        {
+            string printed;
+            Table[] tables = Host.Draw("2", out printed,
+                "kkkk", "3", "3", "PIPING RESULTS DATA", "Pipe", "Pipe SCH", "Flow", "A-B", "SCH40", "3.200", "B-C", "SCH40", "2.1",
+                "kkkk", "2", "2", "计算参数", "项目", "数值", "计算文件", @"folder\calc.dat");
+
+            Assert.Equal(3, tables.Length);
+            Assert.Equal(new[] { "Pipe Data", "" }, Host.Row(tables[0], 0));
+            Assert.Equal(new[] { "Pipe Type", "SCH40" }, Host.Row(tables[0], 1));
+            Assert.Equal(new[] { "Scope", "All Pipes" }, Host.Row(tables[0], 2));
+            Assert.Equal(new Point3d(9000, 0, 0), tables[1].Position);
+            Assert.Equal(new[] { "Pipe", "Flow" }, Host.Row(tables[1], 1));
+            Assert.Equal(new[] { "A-B", "3.2" }, Host.Row(tables[1], 2));
+            // The row wraps after two tables: 3 rows of 500, 2000 for one finished row, and the fixed 20 * 500.
+            Assert.Equal(new Point3d(0, -13500, 0), tables[2].Position);
+            Assert.Equal(new[] { "计算文件", "calc.dat" }, Host.Row(tables[2], 2));
+            Assert.Equal("消防文字", ((LayerTableRecord)tables[2].LayerId.GetObject(OpenMode.ForRead)).Name);
+            Assert.Contains("3 table(s)", printed);
+        }
+
+        [Fact]
+        public void An_error_in_the_results_draws_nothing()
+        {
+            string printed;
+            Assert.Empty(Host.Draw("2", out printed, "kkkk", "2", "2", "计算参数", "项目", "数值", "a", "b", "kkkk", "x"));
+        }
+    }
+}
