@@ -505,7 +505,7 @@ namespace ReportCAD
                                                 // empty catch then ends the run without committing
                                                 // the transaction.
                                                 string[] numberList ={"A","B","C","D","E","F","G","H","I","J","K","L","M",
-                                                "N","O","P","Q","R","S","T","U","V","W","S","Y","Z"};
+                                                "N","O","P","Q","R","S","T","U","V","W","X","Y","Z"};
                                                 Dictionary<string, string> zzdic = new Dictionary<string, string>();
 
                                                 for (int t7 = 0; t7 < pipCodeList.Count; t7++)
@@ -689,6 +689,12 @@ namespace ReportCAD
                                             table1.Cells[tableRowNumber, 0].TextString = valueTarget;
                                             CellRange tempRange2 = CellRange.Create(table1, tableRowNumber, 0, tableRowNumber, t2 - 1);
                                             table1.MergeCells(tempRange2);
+                                            tableRowNumber++;
+
+                                            for (int t7 = 0; t7 < piplist.Count; t7++)
+                                            {
+                                                table1.Cells[tableRowNumber, t7].TextString = piplist[t7];
+                                            }
                                             tableRowNumber++;
 
                                             for (int t7 = 0; t7 < dataTable.Rows.Count; t7++)

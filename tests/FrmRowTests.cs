@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Xunit;
@@ -33,6 +34,31 @@ namespace ReportCAD.Tests
         {
             string printed;
             Assert.Empty(Host.Draw("2", out printed, "kkkk", "2", "2", "计算参数", "项目", "数值", "a", "b", "kkkk", "x"));
+        }
+
+        [Fact]
+        public void The_24th_material_gets_the_letter_X()
+        {
+            List<string> results = new List<string> { "kkkk", "25", "2", "管段数据表", "管段", "管材" };
+            for (int i = 1; i <= 24; i++)
+            {
+                results.Add("P" + i);
+                results.Add("M" + i);
+            }
+            string printed;
+            Table[] tables = Host.Draw("2", out printed, results.ToArray());
+            Assert.Equal(new[] { "M24", "X" }, Host.Row(tables[0], 25));
+            Assert.Equal(new[] { "P24", "X" }, Host.Row(tables[1], 25));
+        }
+
+        [Fact]
+        public void A_results_table_without_material_keeps_its_header()
+        {
+            string printed;
+            Table[] tables = Host.Draw("2", out printed, "kkkk", "3", "2", "管段数据表", "管段", "流量", "1-2", "10.0", "2-3", "6.5");
+            Assert.Equal(new[] { "管段", "流量" }, Host.Row(tables[0], 1));
+            Assert.Equal(new[] { "1-2", "10" }, Host.Row(tables[0], 2));
+            Assert.Equal(new[] { "2-3", "6.5" }, Host.Row(tables[0], 3));
         }
     }
 }
