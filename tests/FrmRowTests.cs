@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
+using AutoCADStub;
 using Xunit;
 
 namespace ReportCAD.Tests
@@ -16,15 +17,15 @@ namespace ReportCAD.Tests
                 "kkkk", "2", "2", "计算参数", "项目", "数值", "计算文件", @"folder\calc.dat");
 
             Assert.Equal(3, tables.Length);
-            Assert.Equal(new[] { "Pipe Data", "" }, Host.Row(tables[0], 0));
-            Assert.Equal(new[] { "Pipe Type", "SCH40" }, Host.Row(tables[0], 1));
-            Assert.Equal(new[] { "Scope", "All Pipes" }, Host.Row(tables[0], 2));
+            Assert.Equal(new[] { "Pipe Data", "" }, Program.Row(tables[0], 0));
+            Assert.Equal(new[] { "Pipe Type", "SCH40" }, Program.Row(tables[0], 1));
+            Assert.Equal(new[] { "Scope", "All Pipes" }, Program.Row(tables[0], 2));
             Assert.Equal(new Point3d(9000, 0, 0), tables[1].Position);
-            Assert.Equal(new[] { "Pipe", "Flow" }, Host.Row(tables[1], 1));
-            Assert.Equal(new[] { "A-B", "3.2" }, Host.Row(tables[1], 2));
+            Assert.Equal(new[] { "Pipe", "Flow" }, Program.Row(tables[1], 1));
+            Assert.Equal(new[] { "A-B", "3.2" }, Program.Row(tables[1], 2));
             // The row wraps after two tables: 3 rows of 500, 2000 for one finished row, and the fixed 20 * 500.
             Assert.Equal(new Point3d(0, -13500, 0), tables[2].Position);
-            Assert.Equal(new[] { "计算文件", "calc.dat" }, Host.Row(tables[2], 2));
+            Assert.Equal(new[] { "计算文件", "calc.dat" }, Program.Row(tables[2], 2));
             Assert.Equal("消防文字", ((LayerTableRecord)tables[2].LayerId.GetObject(OpenMode.ForRead)).Name);
             Assert.Contains("3 table(s)", printed);
         }
@@ -47,8 +48,8 @@ namespace ReportCAD.Tests
             }
             string printed;
             Table[] tables = Host.Draw("2", out printed, results.ToArray());
-            Assert.Equal(new[] { "M24", "X" }, Host.Row(tables[0], 25));
-            Assert.Equal(new[] { "P24", "X" }, Host.Row(tables[1], 25));
+            Assert.Equal(new[] { "M24", "X" }, Program.Row(tables[0], 25));
+            Assert.Equal(new[] { "P24", "X" }, Program.Row(tables[1], 25));
         }
 
         [Fact]
@@ -56,9 +57,9 @@ namespace ReportCAD.Tests
         {
             string printed;
             Table[] tables = Host.Draw("2", out printed, "kkkk", "3", "2", "管段数据表", "管段", "流量", "1-2", "10.0", "2-3", "6.5");
-            Assert.Equal(new[] { "管段", "流量" }, Host.Row(tables[0], 1));
-            Assert.Equal(new[] { "1-2", "10" }, Host.Row(tables[0], 2));
-            Assert.Equal(new[] { "2-3", "6.5" }, Host.Row(tables[0], 3));
+            Assert.Equal(new[] { "管段", "流量" }, Program.Row(tables[0], 1));
+            Assert.Equal(new[] { "1-2", "10" }, Program.Row(tables[0], 2));
+            Assert.Equal(new[] { "2-3", "6.5" }, Program.Row(tables[0], 3));
         }
     }
 }

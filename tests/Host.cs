@@ -88,12 +88,7 @@ namespace ReportCAD.Tests
                 Console.SetOut(output);
             }
             printed = writer.ToString();
-            return ((BlockTableRecord)db.CurrentSpaceId.GetObject(OpenMode.ForRead)).Select(id => (Table)id.GetObject(OpenMode.ForRead)).ToArray();
-        }
-
-        public static string[] Row(Table table, int row)
-        {
-            return Enumerable.Range(0, table.Cells.GetLength(1)).Select(column => table.Cells[row, column].TextString).ToArray();
+            return Program.Tables(db);
         }
     }
 }

@@ -113,22 +113,33 @@ namespace AutoCADStub
             }
         }
 
+        /// <summary>The tables in the model space of the drawing.</summary>
+        public static Table[] Tables(Database db)
+        {
+            return ((BlockTableRecord)db.CurrentSpaceId.GetObject(OpenMode.ForRead)).Select(id => (Table)id.GetObject(OpenMode.ForRead)).ToArray();
+        }
+
+        /// <summary>The cell texts of one row of the table.</summary>
+        public static string[] Row(Table table, int row)
+        {
+            return Enumerable.Range(0, table.Cells.GetLength(1)).Select(column => table.Cells[row, column].TextString).ToArray();
+        }
+
         private static void ListTables()
         {
-            Database db = Application.DocumentManager.MdiActiveDocument.Database;
-            int count = 0;
-            foreach (ObjectId id in (BlockTableRecord)db.CurrentSpaceId.GetObject(OpenMode.ForRead))
+            Table[] tables = Tables(Application.DocumentManager.MdiActiveDocument.Database);
+            for (int i = 0; i < tables.Length; i++)
             {
-                Table table = (Table)id.GetObject(OpenMode.ForRead);
+                Table table = tables[i];
                 LayerTableRecord layer = (LayerTableRecord)table.LayerId.GetObject(OpenMode.ForRead);
-                Console.WriteLine("Table {0}: layer {1}, at {2}, {3} x {4}, merged {5}", ++count, layer == null ? "" : layer.Name,
+                Console.WriteLine("Table {0}: layer {1}, at {2}, {3} x {4}, merged {5}", i + 1, layer == null ? "" : layer.Name,
                     table.Position, table.Cells.GetLength(0), table.Cells.GetLength(1), string.Join(" ", table.MergedCells));
                 for (int r = 0; r < table.Cells.GetLength(0); r++)
                 {
-                    Console.WriteLine("  | " + string.Join(" | ", Enumerable.Range(0, table.Cells.GetLength(1)).Select(c => table.Cells[r, c].TextString)) + " |");
+                    Console.WriteLine("  | " + string.Join(" | ", Row(table, r)) + " |");
                 }
             }
-            Console.WriteLine("{0} table(s) in the drawing.", count);
+            Console.WriteLine("{0} table(s) in the drawing.", tables.Length);
         }
     }
 }
