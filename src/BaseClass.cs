@@ -79,6 +79,9 @@ namespace ReportCAD
 
 
 							strLayerName = values[i * 8 + 2].Value.ToString(); //取图层名
+							// Reset again for each entry, so a layer of an earlier entry does not stop
+							// this entry's layer from being made.
+							layerId = new ObjectId();
 
 							using (Transaction t = db.TransactionManager.StartTransaction())
 							{

@@ -132,12 +132,14 @@ namespace ReportCAD
             {
                 if (File.Exists(this.GetPathNow() + @"\wjm.dat"))
                 {
-                    StreamReader sr = new StreamReader(this.GetPathNow() + @"\wjm.dat", Encoding.Default, false);
-                    // The first line of wjm.dat is the path of the results text file. A file with
-                    // fewer than two lines makes ReadLine return null, and Trim then throws into
-                    // the catch below.
-                    txtNow = sr.ReadLine().Trim();
-                    wordNow = sr.ReadLine().Trim();
+                    using (StreamReader sr = new StreamReader(this.GetPathNow() + @"\wjm.dat", Encoding.Default, false))
+                    {
+                        // The first line of wjm.dat is the path of the results text file. A file with
+                        // fewer than two lines makes ReadLine return null, and Trim then throws into
+                        // the catch below.
+                        txtNow = sr.ReadLine().Trim();
+                        wordNow = sr.ReadLine().Trim();
+                    }
                     if (!string.IsNullOrEmpty(wordNow))
                     {
                         // This swaps the last three characters for "doc", e.g. "calc.txt" becomes
@@ -148,15 +150,13 @@ namespace ReportCAD
                 }
                 else
                 {
-                    // With no wjm.dat, the process ends with no message.
-                    System.Environment.Exit(0);
+                    // With no wjm.dat, the command ends with no message.
                     return;
                 }
             }
             catch (Exception exception)
             {
                 MessageBox.Show(exception.Message);
-                System.Environment.Exit(0);
                 foreach (Process process in Process.GetProcessesByName("WINWORD"))
                 {
                     process.Kill();
@@ -171,9 +171,10 @@ namespace ReportCAD
             }
             else
             {
+                StreamReader sr = null;
                 try
                 {
-                    StreamReader sr = new StreamReader(txtNow, Encoding.Default);
+                    sr = new StreamReader(txtNow, Encoding.Default);
 
                     string nowReadLineText = "";
                     // hang is the largest t1 in the current row of tables, and totalHang is the
@@ -197,9 +198,8 @@ namespace ReportCAD
                         PromptPointResult pPtRes = BaseClass.ed.GetPoint("\n请选择表格插入位置");
                         if (pPtRes.Status != PromptStatus.OK)
                         {
-                            // Cancelling the point prompt calls Environment.Exit, which ends the
-                            // whole current process, not only this form.
-                            System.Environment.Exit(0);
+                            // Cancelling the point prompt ends the command with nothing drawn.
+                            return;
                         }
                         dwgPoint = pPtRes.Value;
                         originPoint = pPtRes.Value;
@@ -225,7 +225,7 @@ namespace ReportCAD
                                     nowReadLineText = "";
                                     // Row and column counts may be written as decimals and are
                                     // floored, so "12.0" gives 12. A non-numeric count throws into
-                                    // the outer empty catch, and nothing is committed.
+                                    // the outer catch, which shows the error, and nothing is committed.
                                     int t1 = (int)Math.Floor(double.Parse(sr.ReadLine()));
                                     int t2 = (int)Math.Floor(double.Parse(sr.ReadLine()));
                                     string valueTarget = sr.ReadLine();
@@ -454,7 +454,7 @@ namespace ReportCAD
                                                 // headings one column left.
                                                 for (int t7 = 0; t7 < piplist.Count; t7++)
                                                 {
-                                                    if (!piplist[t7].Equals(GetIsYw(isYW, "管材")))
+                                                    if (!piplist[t7].Trim().Equals(GetIsYw(isYW, "管材")))
                                                     {
                                                         table1.Cells[tableRowNumber, plicount].TextString = piplist[t7];
                                                         plicount++;
@@ -502,8 +502,8 @@ namespace ReportCAD
                                             {
                                                 // Only 26 codes exist. More than 26 distinct
                                                 // materials makes numberList[t7] throw. The outer
-                                                // empty catch then ends the run without committing
-                                                // the transaction.
+                                                // catch then shows the error and ends the run
+                                                // without committing the transaction.
                                                 string[] numberList ={"A","B","C","D","E","F","G","H","I","J","K","L","M",
                                                 "N","O","P","Q","R","S","T","U","V","W","X","Y","Z"};
                                                 Dictionary<string, string> zzdic = new Dictionary<string, string>();
@@ -618,7 +618,7 @@ namespace ReportCAD
                                                     // In this table the material heading is replaced by
                                                     // the code heading, and the cells below hold letters
                                                     // instead of names.
-                                                    if (piplist[t7].Equals(GetIsYw(isYW, "管材")))
+                                                    if (piplist[t7].Trim().Equals(GetIsYw(isYW, "管材")))
                                                     {
                                                         str = GetIsYw(isYW, "管材代码");
                                                     }
@@ -811,7 +811,17 @@ namespace ReportCAD
                     // The zoom command is queued and runs after the current code returns.
                     Application.DocumentManager.MdiActiveDocument.SendStringToExecute("zoom a ", true, false, false);
                 }
-                catch { }
+                catch (Exception exception)
+                {
+                    MessageBox.Show(exception.Message);
+                }
+                finally
+                {
+                    if (sr != null)
+                    {
+                        sr.Close();
+                    }
+                }
             }
         }
 

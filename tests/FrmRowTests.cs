@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using AutoCADStub;
@@ -12,7 +14,7 @@ namespace ReportCAD.Tests
         public void ReportCcx_draws_the_results_two_tables_a_row()
         {
             string printed;
-            Table[] tables = Host.Draw("2", out printed,
+            Table[] tables = Host.Draw("2", "0,0", out printed,
                 "kkkk", "3", "3", "PIPING RESULTS DATA", "Pipe", "Pipe SCH", "Flow", "A-B", "SCH40", "3.200", "B-C", "SCH40", "2.1",
                 "kkkk", "2", "2", "计算参数", "项目", "数值", "计算文件", @"folder\calc.dat");
 
@@ -34,7 +36,29 @@ namespace ReportCAD.Tests
         public void An_error_in_the_results_draws_nothing()
         {
             string printed;
-            Assert.Empty(Host.Draw("2", out printed, "kkkk", "2", "2", "计算参数", "项目", "数值", "a", "b", "kkkk", "x"));
+            Assert.Empty(Host.Draw("2", "0,0", out printed, "kkkk", "2", "2", "计算参数", "项目", "数值", "a", "b", "kkkk", "x"));
+        }
+
+        [Fact]
+        public void Cancelling_the_point_or_a_bad_wjm_dat_ends_only_the_command()
+        {
+            string printed;
+            string[] results = { "kkkk", "2", "2", "计算参数", "项目", "数值", "计算文件", "calc.dat" };
+            Assert.Empty(Host.Draw("2", "", out printed, results));
+            string wjm = Path.Combine(Host.Folder, "wjm.dat");
+            string[] lines = File.ReadAllLines(wjm);
+            try
+            {
+                File.Delete(wjm);
+                Assert.Empty(Host.Draw("2", "0,0", out printed, results));
+                File.WriteAllLines(wjm, lines.Take(1));
+                Assert.Empty(Host.Draw("2", "0,0", out printed, results));
+            }
+            finally
+            {
+                File.WriteAllLines(wjm, lines);
+            }
+            Assert.Single(Host.Draw("2", "0,0", out printed, results));
         }
 
         [Fact]
@@ -47,7 +71,7 @@ namespace ReportCAD.Tests
                 results.Add("M" + i);
             }
             string printed;
-            Table[] tables = Host.Draw("2", out printed, results.ToArray());
+            Table[] tables = Host.Draw("2", "0,0", out printed, results.ToArray());
             Assert.Equal(new[] { "M24", "X" }, Program.Row(tables[0], 25));
             Assert.Equal(new[] { "P24", "X" }, Program.Row(tables[1], 25));
         }
@@ -56,7 +80,7 @@ namespace ReportCAD.Tests
         public void A_results_table_without_material_keeps_its_header()
         {
             string printed;
-            Table[] tables = Host.Draw("2", out printed, "kkkk", "3", "2", "管段数据表", "管段", "流量", "1-2", "10.0", "2-3", "6.5");
+            Table[] tables = Host.Draw("2", "0,0", out printed, "kkkk", "3", "2", "管段数据表", "管段", "流量", "1-2", "10.0", "2-3", "6.5");
             Assert.Equal(new[] { "管段", "流量" }, Program.Row(tables[0], 1));
             Assert.Equal(new[] { "1-2", "10" }, Program.Row(tables[0], 2));
             Assert.Equal(new[] { "2-3", "6.5" }, Program.Row(tables[0], 3));

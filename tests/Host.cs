@@ -18,12 +18,13 @@ namespace ReportCAD.Tests
     public static class Host
     {
         public static readonly Assembly Plugin;
+        public static readonly string Folder;
         private static readonly string Results;
 
         static Host()
         {
             string output = AppDomain.CurrentDomain.BaseDirectory;
-            string folder = Path.Combine(Path.GetTempPath(), "ReportCAD.Tests." + System.Diagnostics.Process.GetCurrentProcess().Id);
+            string folder = Folder = Path.Combine(Path.GetTempPath(), "ReportCAD.Tests." + System.Diagnostics.Process.GetCurrentProcess().Id);
             Directory.CreateDirectory(folder);
             foreach (string file in new[] { "ReportCAD.dll", "libuser32.so" })
             {
@@ -54,29 +55,34 @@ namespace ReportCAD.Tests
 
         /// <summary>
         /// In a new drawing with a fire-text layer set, runs ReportCcx, enters the count in the dialog, clicks its
-        /// button and answers the point prompt with 0,0; returns the tables drawn and what the host printed.
+        /// button, answers the point prompt with the point given and any message box with OK; returns the tables drawn
+        /// and what the host printed.
         /// </summary>
-        public static Table[] Draw(string count, out string printed, params string[] results)
+        public static Table[] Draw(string count, string point, out string printed, params string[] results)
         {
-            // The plug-in leaves the results file open when drawing fails, until the collector closes it.
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
             File.WriteAllLines(Results, results);
             Database db = New();
             Program.StoreSettings(Settings("消防文字", "0", "消防文字", "255", "0", "0", "Continuous", "30"));
-            EventHandler click = null;
-            click = (sender, e) =>
+            bool clicked = false;
+            EventHandler click = (sender, e) =>
             {
-                Application.Idle -= click;
-                Form form = Application.OpenForms[0];
-                form.Controls.OfType<TextBox>().Single().Text = count;
-                form.Controls.OfType<Button>().Single().PerformClick();
+                if (Application.OpenForms.Count > 1)
+                {
+                    Application.OpenForms[1].Close();
+                }
+                else if (!clicked)
+                {
+                    clicked = true;
+                    Form form = Application.OpenForms[0];
+                    form.Controls.OfType<TextBox>().Single().Text = count;
+                    form.Controls.OfType<Button>().Single().PerformClick();
+                }
             };
             Application.Idle += click;
             TextReader input = Console.In;
             TextWriter output = Console.Out;
             StringWriter writer = new StringWriter();
-            Console.SetIn(new StringReader("0,0\n"));
+            Console.SetIn(new StringReader(point + "\n"));
             Console.SetOut(writer);
             try
             {
@@ -84,6 +90,7 @@ namespace ReportCAD.Tests
             }
             finally
             {
+                Application.Idle -= click;
                 Console.SetIn(input);
                 Console.SetOut(output);
             }
