@@ -24,15 +24,15 @@ namespace ReportCAD.Tests
         static Host()
         {
             string output = AppDomain.CurrentDomain.BaseDirectory;
-            string folder = Folder = Path.Combine(Path.GetTempPath(), "ReportCAD.Tests." + System.Diagnostics.Process.GetCurrentProcess().Id);
-            Directory.CreateDirectory(folder);
+            Folder = Path.Combine(Path.GetTempPath(), "ReportCAD.Tests." + System.Diagnostics.Process.GetCurrentProcess().Id);
+            Directory.CreateDirectory(Folder);
             foreach (string file in new[] { "ReportCAD.dll", "libuser32.so" })
             {
-                File.Copy(Path.Combine(output, file), Path.Combine(folder, file), true);
+                File.Copy(Path.Combine(output, file), Path.Combine(Folder, file), true);
             }
-            Results = Path.Combine(folder, "results.txt");
-            File.WriteAllLines(Path.Combine(folder, "wjm.dat"), new[] { Results, Path.Combine(folder, "report.doc") });
-            Plugin = Program.Load(folder);
+            Results = Path.Combine(Folder, "results.txt");
+            File.WriteAllLines(Path.Combine(Folder, "wjm.dat"), new[] { Results, Path.Combine(Folder, "report.doc") });
+            Plugin = Program.Load(Folder);
         }
 
         public static object Call(string method, params object[] args)
