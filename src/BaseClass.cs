@@ -51,8 +51,7 @@ namespace ReportCAD
                     {
 						return false;
 					}
-					ResultBuffer rb = new ResultBuffer();
-					rb = GetXrecordinDictionary("ZLSZ");
+					ResultBuffer rb = GetXrecordinDictionary("ZLSZ");
 					//取图层值
 					TypedValue[] values = rb.AsArray();
 					string strLayerName = "";

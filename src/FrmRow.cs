@@ -84,35 +84,34 @@ namespace ReportCAD
         /// </summary>
         public string GetIsYw(int isY, string str)
         {
-            string t3 = str;
             if (isY == 1)
             {
-                if (t3.Equals("管材"))
+                if (str.Equals("管材"))
                 {
-                    t3 = "Pipe SCH";
+                    str = "Pipe SCH";
                 }
-                else if (t3.Equals("管 材 数 据 表"))
+                else if (str.Equals("管 材 数 据 表"))
                 {
-                    t3 = "Pipe Data";
+                    str = "Pipe Data";
                 }
-                else if (t3.Equals("管材名称"))
+                else if (str.Equals("管材名称"))
                 {
-                    t3 = "Pipe Type";
+                    str = "Pipe Type";
                 }
-                else if (t3.Equals("作用范围"))
+                else if (str.Equals("作用范围"))
                 {
-                    t3 = "Scope";
+                    str = "Scope";
                 }
-                else if (t3.Equals("全部管材"))
+                else if (str.Equals("全部管材"))
                 {
-                    t3 = "All Pipes";
+                    str = "All Pipes";
                 }
-                else if (t3.Equals("管材代码"))
+                else if (str.Equals("管材代码"))
                 {
-                    t3 = "Pipe Code";
+                    str = "Pipe Code";
                 }
             }
-            return t3;
+            return str;
         }
 
         /// <summary>
@@ -563,10 +562,8 @@ namespace ReportCAD
                                                     tableRowNumber++;
                                                     foreach (KeyValuePair<string, string> item in zzdic)
                                                     {
-                                                        string key = item.Key;
-                                                        table.Cells[tableRowNumber, 0].TextString = key;
-                                                        key = item.Value;
-                                                        table.Cells[tableRowNumber, 1].TextString = key;
+                                                        table.Cells[tableRowNumber, 0].TextString = item.Key;
+                                                        table.Cells[tableRowNumber, 1].TextString = item.Value;
                                                         tableRowNumber++;
                                                     }
                                                     BaseClass.megData.AppendEntity(table);
@@ -831,9 +828,8 @@ namespace ReportCAD
         /// </summary>
         public string GetPathNow()
         {
-            Module t2 = Assembly.GetExecutingAssembly().GetModules()[0];
-            string str = t2.FullyQualifiedName;
-            return str = str.Substring(0, str.LastIndexOf(@"\"));
+            string str = Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName;
+            return str.Substring(0, str.LastIndexOf(@"\"));
         }
 
         protected override void Dispose(bool disposing)
