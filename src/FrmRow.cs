@@ -176,7 +176,7 @@ namespace ReportCAD
                     sr = new StreamReader(txtNow, Encoding.Default);
 
                     string nowReadLineText = "";
-                    // hang is the largest t1 in the current row of tables, and totalHang is the
+                    // hang is the largest rowCount in the current row of tables, and totalHang is the
                     // sum of hang over finished rows. lineNumber counts finished rows, and
                     // rowNumber counts tables placed in the current row.
                     int hang = 0;
@@ -225,8 +225,8 @@ namespace ReportCAD
                                     // Row and column counts may be written as decimals and are
                                     // floored, so "12.0" gives 12. A non-numeric count throws into
                                     // the outer catch, which shows the error, and nothing is committed.
-                                    int t1 = (int)Math.Floor(double.Parse(sr.ReadLine()));
-                                    int t2 = (int)Math.Floor(double.Parse(sr.ReadLine()));
+                                    int rowCount = (int)Math.Floor(double.Parse(sr.ReadLine()));
+                                    int columnCount = (int)Math.Floor(double.Parse(sr.ReadLine()));
                                     string valueTarget = sr.ReadLine();
                                     // Three spellings of the results title get the material
                                     // handling. Only the English one switches labels to English.
@@ -242,20 +242,20 @@ namespace ReportCAD
                                         List<string> piplist = new List<string>();
                                         DataTable dataTable = new DataTable();
 
-                                        for (int t4 = 0; t4 < t2; t4++)
+                                        for (int t4 = 0; t4 < columnCount; t4++)
                                         {
                                             dataTable.Columns.Add(t4.ToString());
                                         }
                                         #region 读取数据
                                         // The first row of the block is the header and goes to
-                                        // piplist. Only rows 2..t1 reach dataTable, so it holds t1
-                                        // - 1 rows. Title plus header plus data makes the t1 + 1
+                                        // piplist. Only rows 2..rowCount reach dataTable, so it holds rowCount
+                                        // - 1 rows. Title plus header plus data makes the rowCount + 1
                                         // rows sized below.
-                                        for (int t5 = 1; t5 <= t1; t5++)
+                                        for (int t5 = 1; t5 <= rowCount; t5++)
                                         {
                                             var targetRow = dataTable.NewRow();
 
-                                            for (int t6 = 1; t6 <= t2; t6++)
+                                            for (int t6 = 1; t6 <= columnCount; t6++)
                                             {
                                                 if (sr.Peek() > 0)
                                                 {
@@ -278,8 +278,8 @@ namespace ReportCAD
                                                         // kept for the outer loop. Because t5 is no longer
                                                         // 1, the partial row is still added to dataTable
                                                         // below.
-                                                        t6 = t2 + 1;
-                                                        t5 = t1 + 1;
+                                                        t6 = columnCount + 1;
+                                                        t5 = rowCount + 1;
                                                         break;
                                                     }
 
@@ -393,7 +393,7 @@ namespace ReportCAD
 
                                                     // This wraps to a new row of tables once textCount
                                                     // tables are placed. For example, with textCount 2
-                                                    // and tables of t1 = 10 and t1 = 6 in the first row,
+                                                    // and tables of rowCount = 10 and rowCount = 6 in the first row,
                                                     // hang is 10. The second row then starts 10*500 +
                                                     // 2000*1 + 20*500 = 17000 units below the picked
                                                     // point. Only totalHang and the 2000 term grow from
@@ -419,31 +419,31 @@ namespace ReportCAD
                                                 }
 
                                                 rowNumber++;
-                                                if (hang < t1)
+                                                if (hang < rowCount)
                                                 {
-                                                    hang = t1;
+                                                    hang = rowCount;
                                                 }
                                                 Table table1 = new Table();
                                                 tableRowNumber = 0;
                                                 table1.LayerId = BaseClass.layerId;
                                                 table1.Position = dwgPoint;
                                                 // The material column is left out, so the table has
-                                                // t2 - 1 columns, and the title merge below ends at
-                                                // column t2 - 2.
-                                                table1.SetSize(t1 + 1, t2 - 1);
+                                                // columnCount - 1 columns, and the title merge below ends at
+                                                // column columnCount - 2.
+                                                table1.SetSize(rowCount + 1, columnCount - 1);
                                                 table1.SetRowHeight(500);
                                                 table1.SetColumnWidth(4000);
 
-                                                for (int t7 = 0; t7 < t1 + 1; t7++)
+                                                for (int t7 = 0; t7 < rowCount + 1; t7++)
                                                 {
-                                                    for (int t8 = 0; t8 < t2 - 1; t8++)
+                                                    for (int t8 = 0; t8 < columnCount - 1; t8++)
                                                     {
                                                         table1.Cells[t7, t8].TextHeight = 300;
                                                         table1.Cells[t7, t8].Alignment = CellAlignment.MiddleCenter;
                                                     }
                                                 }
                                                 table1.Cells[tableRowNumber, 0].TextString = valueTarget;
-                                                CellRange tempRange2 = CellRange.Create(table1, tableRowNumber, 0, tableRowNumber, t2 - 1 - 1);
+                                                CellRange tempRange2 = CellRange.Create(table1, tableRowNumber, 0, tableRowNumber, columnCount - 1 - 1);
                                                 table1.MergeCells(tempRange2);
                                                 tableRowNumber++;
 
@@ -491,9 +491,9 @@ namespace ReportCAD
                                                 else
                                                 {
                                                     // The material column was dropped, so the table is
-                                                    // (t2 - 1) columns wide. For t2 = 6 the next table
+                                                    // (columnCount - 1) columns wide. For columnCount = 6 the next table
                                                     // starts 5*4000 + 1000 = 21000 units to the right.
-                                                    dwgPoint = new Point3d(dwgPoint.X + (t2 - 1) * 4000 + 2 * 500, dwgPoint.Y, dwgPoint.Z);
+                                                    dwgPoint = new Point3d(dwgPoint.X + (columnCount - 1) * 4000 + 2 * 500, dwgPoint.Y, dwgPoint.Z);
                                                 }
                                                 #endregion
                                             }
@@ -584,28 +584,28 @@ namespace ReportCAD
                                                 }
 
                                                 rowNumber++;
-                                                if (hang < t1)
+                                                if (hang < rowCount)
                                                 {
-                                                    hang = t1;
+                                                    hang = rowCount;
                                                 }
                                                 Table table1 = new Table();
                                                 tableRowNumber = 0;
                                                 table1.LayerId = BaseClass.layerId;
                                                 table1.Position = dwgPoint;
-                                                table1.SetSize(t1 + 1, t2);
+                                                table1.SetSize(rowCount + 1, columnCount);
                                                 table1.SetRowHeight(500);
                                                 table1.SetColumnWidth(4000);
 
-                                                for (int t7 = 0; t7 < t1 + 1; t7++)
+                                                for (int t7 = 0; t7 < rowCount + 1; t7++)
                                                 {
-                                                    for (int t8 = 0; t8 < t2; t8++)
+                                                    for (int t8 = 0; t8 < columnCount; t8++)
                                                     {
                                                         table1.Cells[t7, t8].TextHeight = 300;
                                                         table1.Cells[t7, t8].Alignment = CellAlignment.MiddleCenter;
                                                     }
                                                 }
                                                 table1.Cells[tableRowNumber, 0].TextString = valueTarget;
-                                                CellRange tempRange2 = CellRange.Create(table1, tableRowNumber, 0, tableRowNumber, t2 - 1);
+                                                CellRange tempRange2 = CellRange.Create(table1, tableRowNumber, 0, tableRowNumber, columnCount - 1);
                                                 table1.MergeCells(tempRange2);
                                                 tableRowNumber++;
 
@@ -653,7 +653,7 @@ namespace ReportCAD
                                                 }
                                                 else
                                                 {
-                                                    dwgPoint = new Point3d(dwgPoint.X + t2 * 4000 + 2 * 500, dwgPoint.Y, dwgPoint.Z);
+                                                    dwgPoint = new Point3d(dwgPoint.X + columnCount * 4000 + 2 * 500, dwgPoint.Y, dwgPoint.Z);
                                                 }
                                             }
                                         }
@@ -662,29 +662,29 @@ namespace ReportCAD
                                             // A results block without a material column is copied
                                             // as is, with its header as the first data row.
                                             rowNumber++;
-                                            if (hang < t1)
+                                            if (hang < rowCount)
                                             {
-                                                hang = t1;
+                                                hang = rowCount;
                                             }
 
                                             Table table1 = new Table();
                                             int tableRowNumber = 0;
                                             table1.LayerId = BaseClass.layerId;
                                             table1.Position = dwgPoint;
-                                            table1.SetSize(t1 + 1, t2);
+                                            table1.SetSize(rowCount + 1, columnCount);
                                             table1.SetRowHeight(500);
                                             table1.SetColumnWidth(4000);
 
-                                            for (int t7 = 0; t7 < t1 + 1; t7++)
+                                            for (int t7 = 0; t7 < rowCount + 1; t7++)
                                             {
-                                                for (int t8 = 0; t8 < t2; t8++)
+                                                for (int t8 = 0; t8 < columnCount; t8++)
                                                 {
                                                     table1.Cells[t7, t8].TextHeight = 300;
                                                     table1.Cells[t7, t8].Alignment = CellAlignment.MiddleCenter;
                                                 }
                                             }
                                             table1.Cells[tableRowNumber, 0].TextString = valueTarget;
-                                            CellRange tempRange2 = CellRange.Create(table1, tableRowNumber, 0, tableRowNumber, t2 - 1);
+                                            CellRange tempRange2 = CellRange.Create(table1, tableRowNumber, 0, tableRowNumber, columnCount - 1);
                                             table1.MergeCells(tempRange2);
                                             tableRowNumber++;
 
@@ -716,7 +716,7 @@ namespace ReportCAD
                                             }
                                             else
                                             {
-                                                dwgPoint = new Point3d(dwgPoint.X + t2 * 4000 + 2 * 500, dwgPoint.Y, dwgPoint.Z);
+                                                dwgPoint = new Point3d(dwgPoint.X + columnCount * 4000 + 2 * 500, dwgPoint.Y, dwgPoint.Z);
                                             }
                                         }
                                     }
@@ -724,38 +724,38 @@ namespace ReportCAD
                                     {
                                         // For any other title the cells are read straight from the
                                         // file into the table. They are not parsed as numbers and
-                                        // not held in dataTable, so t1 rows of cells follow the
+                                        // not held in dataTable, so rowCount rows of cells follow the
                                         // title row.
                                         rowNumber++;
-                                        if (hang < t1)
+                                        if (hang < rowCount)
                                         {
-                                            hang = t1;
+                                            hang = rowCount;
                                         }
 
                                         Table table1 = new Table();
                                         int tableRowNumber = 0;
                                         table1.LayerId = BaseClass.layerId;
                                         table1.Position = dwgPoint;
-                                        table1.SetSize(t1 + 1, t2);
+                                        table1.SetSize(rowCount + 1, columnCount);
                                         table1.SetRowHeight(500);
                                         table1.SetColumnWidth(4000);
 
-                                        for (int t7 = 0; t7 < t1 + 1; t7++)
+                                        for (int t7 = 0; t7 < rowCount + 1; t7++)
                                         {
-                                            for (int t8 = 0; t8 < t2; t8++)
+                                            for (int t8 = 0; t8 < columnCount; t8++)
                                             {
                                                 table1.Cells[t7, t8].TextHeight = 300;
                                                 table1.Cells[t7, t8].Alignment = CellAlignment.MiddleCenter;
                                             }
                                         }
                                         table1.Cells[tableRowNumber, 0].TextString = valueTarget;
-                                        CellRange tempRange2 = CellRange.Create(table1, tableRowNumber, 0, tableRowNumber, t2 - 1);
+                                        CellRange tempRange2 = CellRange.Create(table1, tableRowNumber, 0, tableRowNumber, columnCount - 1);
                                         table1.MergeCells(tempRange2);
                                         tableRowNumber++;
 
-                                        for (int t7 = 1; t7 < t1 + 1; t7++)
+                                        for (int t7 = 1; t7 < rowCount + 1; t7++)
                                         {
-                                            for (int t8 = 0; t8 < t2; t8++)
+                                            for (int t8 = 0; t8 < columnCount; t8++)
                                             {
                                                 if (sr.Peek() > 0)
                                                 {
@@ -763,8 +763,8 @@ namespace ReportCAD
                                                     if (str == "kkkk")
                                                     {
                                                         nowReadLineText = str;
-                                                        t8 = t2 + 1;
-                                                        t7 = t1 + 1;
+                                                        t8 = columnCount + 1;
+                                                        t7 = rowCount + 1;
                                                         break;
                                                     }
                                                     // A value naming a .dat file is cut to the part
@@ -792,7 +792,7 @@ namespace ReportCAD
                                         }
                                         else
                                         {
-                                            dwgPoint = new Point3d(dwgPoint.X + t2 * 4000 + 2 * 500, dwgPoint.Y, dwgPoint.Z);
+                                            dwgPoint = new Point3d(dwgPoint.X + columnCount * 4000 + 2 * 500, dwgPoint.Y, dwgPoint.Z);
                                         }
                                     }
                                 }
