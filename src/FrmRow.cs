@@ -122,11 +122,11 @@ namespace ReportCAD
         /// </summary>
         public void GetOutPutCAD(int textCount)
         {
-            // textNumbers is 0 until the first legend is drawn, so at most one legend appears per
+            // legendCount is 0 until the first legend is drawn, so at most one legend appears per
             // run, ahead of the first results table that has a material column.
             string txtNow = null;
             string wordNow = null;
-            int textNumbers = 0;
+            int legendCount = 0;
             try
             {
                 if (File.Exists(this.GetPathNow() + @"\wjm.dat"))
@@ -328,9 +328,9 @@ namespace ReportCAD
                                             {
                                                 #region 数据合并表格处理
                                                 int tableRowNumber = 0;
-                                                if (textNumbers == 0)
+                                                if (legendCount == 0)
                                                 {
-                                                    textNumbers = 1;
+                                                    legendCount = 1;
 
                                                     rowNumber++;
 
@@ -513,9 +513,9 @@ namespace ReportCAD
                                                 }
 
                                                 int tableRowNumber = 0;
-                                                if (textNumbers == 0)
+                                                if (legendCount == 0)
                                                 {
-                                                    textNumbers = 1;
+                                                    legendCount = 1;
 
                                                     rowNumber++;
 
